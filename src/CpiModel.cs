@@ -1,5 +1,6 @@
 using System.Collections;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -815,10 +816,15 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
     }
 
     /// <summary>
-    /// Does nothing, so the count properties only change when a caller sets them.
+    /// Recounts the objects this part holds, including those inside the containers of its root
+    /// objects, and its properties.
     /// </summary>
     public void EvaluateObjectCount()
     {
+      Object2DCount = Object3DCount = ContainerCount = GenericObjectCount = 0;
+      PropertyCount = _properties.Count;
+      foreach (var geometryObject in _geometryObjects.Concat(_rootGeometryObjects))
+        CountObject(geometryObject);
     }
 
     public int GenericObjectCount

@@ -38,9 +38,8 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         /// <param name="newNode">new child</param>
         public void AddChild(ICpiModelNode newNode)
         {
-            // Not implemented; calling AddChild always throws, so children cannot be attached
-            // through this node.
-            throw new System.NotImplementedException();
+            newNode.Parent = this;
+            Children.Add(newNode);
         }
 
         /// <summary>
@@ -121,10 +120,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         /// <param name="cpiModelPart"></param>
         public void AddModelPart(ICpiModelPart cpiModelPart)
         {
-            // Not implemented; adding a model part always throws, and ModelParts and HasModelParts
-            // are never updated here.
-            throw new System.NotImplementedException();
-
+            if (ModelParts == null)
+                ModelParts = new List<ICpiModelPart>();
+            ModelParts.Add(cpiModelPart);
+            HasModelParts = true;
         }
 
         /// <summary>
@@ -133,9 +132,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         /// <param name="cpiModelPart"></param>
         public void RemoveModelPart(ICpiModelNode cpiModelPart)
         {
-            // Not implemented; removing a model part always throws.
-            throw new System.NotImplementedException();
-
+            if (ModelParts == null)
+                return;
+            ModelParts.Remove(cpiModelPart as ICpiModelPart);
+            HasModelParts = ModelParts.Count > 0;
         }
 
         /// <summary>
@@ -143,17 +143,9 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         /// </summary>
         public IList<ICpiModelNode> Children
         {
-            get
-            {
-                // Both accessors of Children throw, so any code that walks the tree through this
-                // node fails at the first access.
-                throw new System.NotImplementedException();
-            }
-            set
-            {
-                throw new System.NotImplementedException();
-            }
-        }
+            get;
+            set;
+        } = new List<ICpiModelNode>();
 
         /// <summary>
         /// Gets or sets Description

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using CALBETO.Visual.Components.IO;
 using CALBETO.Visual.Components.Model.CPI;
 using CALBETO.Visual.Components.CPI.Common;
 using CALBETO.Visual.Components.CPI.Xml;

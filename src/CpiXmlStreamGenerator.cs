@@ -3,8 +3,6 @@ using CALBETO.Visual.Components.Model.CPI;
 using CALBETO.Visual.Components.CPI;
 using System.Xml;
 using CALBETO.Visual.Components.CPI.Xml;
-using CALBETO.Visual.Components.Util.Common;
-using CALBETO.Visual.Components.Util.Cache;
 
 namespace CALBETO.Visual.Services.CpiModel.Shared
 {

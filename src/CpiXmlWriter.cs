@@ -25,6 +25,13 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         protected ICpiModel TheCpiModel { get; set; }
 
         /// <summary>
+        /// constructor without a model, for writing single objects (CpiXmlStreamGenerator)
+        /// </summary>
+        public CpiXmlWriter()
+        {
+        }
+
+        /// <summary>
         /// constructor
         /// </summary>
         /// <param name="theModel">Model to save</param>

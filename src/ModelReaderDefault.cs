@@ -6,15 +6,7 @@ using CALBETO.Visual.Components.Model.CPI;
 using CALBETO.Visual.Components.CPI.Xml;
 using CALBETO.Visual.Components.CPI.Core;
 using CALBETO.Visual.Components.Model.Geometry3D;
-using CALBETO.Visual.Components.Model.Geometry3D.Primitives;
-using CALBETO.Visual.Components.Model.CPI.Bs;
-using CALBETO.Visual.Components.CPI.Services;
-using CALBETO.Visual.Components.Model.CPI.BuildingSystems;
-using CALBETO.Visual.Components.Util.Loaders;
 using CALBETO.Visual.Components.CPI.Common;
-using CALBETO.Visual.Components.Util.Common;
-using CALBETO.Visual.Components.Model.CPI.ActivityScheduling;
-using CALBETO.Visual.Components.Model.CPI.BillOfQuantities;
 namespace CALBETO.Visual.Services.CpiModel.Shared
 {
     /// <summary>

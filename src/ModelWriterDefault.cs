@@ -4,7 +4,6 @@ using CALBETO.Visual.Components.CPI.Core;
 using CALBETO.Visual.Components.CPI.Xml;
 using CALBETO.Visual.Components.Model.CPI;
 using CALBETO.Visual.Components.Model.Geometry3D;
-using CALBETO.Visual.Components.Util.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,9 +13,6 @@ using System.Reflection;
 namespace CALBETO.Visual.Services.CpiModel.Shared
 {
     using System.Linq;
-    using Microsoft.Practices.Unity;
-    using CALBETO.Visual.Components.CPI.Services;
-    using CALBETO.Visual.Components.Model.Geometry3D.Utilities;
 
     /// <summary>
     /// class implemnts the IModelWriter interface
