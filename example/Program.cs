@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CALBETO.Visual.Components.CPI;
@@ -43,7 +44,7 @@ public static class Program
       containers.Sum(c => c.Objects2D.Count), containers.Sum(c => c.GenericObjects.Count));
     Console.WriteLine("materials: {0}, properties: {1}", o.ObjectSection.MaterialSection.MaterialSet.Count, o.ObjectSection.PropertySection.Properties.Count);
     Console.WriteLine("visualisation: {0} view containers, {1} views, {2} vis types, {3} vis options",
-      o.VisualisationSection.ViewContainers.Count, o.VisualisationSection.ViewContainers.Sum(v => v.Views.Count),
+      o.VisualisationSection.ViewContainers.Count, ViewContainers(o.VisualisationSection.ViewContainers).Sum(v => v.Views.Count),
       o.VisualisationSection.VisualisationTypes.Count, o.VisualisationSection.VisualisationOptions.Count);
     Console.WriteLine("building structure: {0} types, {1} items, {2} sets", o.BsSection.BsTypes.Count, o.BsSection.BsItems.Count, o.BsSection.SetSection.Sets.Count);
     Console.WriteLine("qto: {0} item, {1} item data, {2} instances", o.FitSection.Item == null ? 0 : 1, o.FitSection.Qtos.Count, o.FitSection.QtoInstances.Count);
@@ -60,7 +61,12 @@ public static class Program
     Console.WriteLine("currencies: {0} base, {1} others", o.CurrencySection.BaseCurrency == null ? 0 : 1, o.CurrencySection.Currencies.Count);
   }
 
-  private static System.Collections.Generic.IEnumerable<IContainer> Containers(System.Collections.Generic.IEnumerable<IContainer> containers)
+  private static IEnumerable<IViewContainer> ViewContainers(IEnumerable<IViewContainer> containers)
+  {
+    return containers.SelectMany(c => new[] { c }.Concat(ViewContainers(c.ViewContainers)));
+  }
+
+  private static IEnumerable<IContainer> Containers(IEnumerable<IContainer> containers)
   {
     return containers.SelectMany(c => new[] { c }.Concat(Containers(c.Containers)));
   }

@@ -1005,7 +1005,9 @@ namespace CALBETO.Visual.Components.CPI.Xml
       Attr(w, "desc", factor.Description);
       if (factor.Effort != null) WriteEffort(factor.Effort, w);
       if (factor.CrewSize != null) WriteCrewSize(factor.CrewSize, w);
-      if (factor.Equipment != null) WriteEquipment(factor.Equipment, w);
+      IEquipment e = factor.Equipment;
+      // Equipment is never null; an unset one is left out
+      if (e != null && (e.Name != null || e.Min != null || e.Max != null || e.Description != null)) WriteEquipment(e, w);
       w.WriteEndElement();
     }
 
