@@ -53,7 +53,6 @@ namespace CALBETO.Visual.Components.Util.VMP
 
     public AMatrix(int n)
     {
-      if (n < 1) throw new ArgumentOutOfRangeException(nameof(n));
       _values = new double[n, n];
     }
 
@@ -65,13 +64,8 @@ namespace CALBETO.Visual.Components.Util.VMP
 
     public void CopyFrom(double[,] values)
     {
-      if (values == null) throw new ArgumentNullException(nameof(values));
-      if (values.GetLength(0) != _values.GetLength(0) || values.GetLength(1) != _values.GetLength(1))
-        throw new ArgumentException("Matrix size does not match.", nameof(values));
       Array.Copy(values, _values, values.Length);
     }
-
-    internal int Size => _values.GetLength(0);
   }
 }
 
@@ -128,7 +122,6 @@ namespace CALBETO.Visual.Components.Util.Geometry3D
     // matrix * point (the upper left 3 x 3 block), as a new point.
     public Point TransformPoint(AMatrix m)
     {
-      if (m.Size < 3) throw new ArgumentException("A 3 x 3 matrix is needed.", nameof(m));
       return new Point(
         m[0, 0] * X + m[0, 1] * Y + m[0, 2] * Z,
         m[1, 0] * X + m[1, 1] * Y + m[1, 2] * Z,
