@@ -130,11 +130,11 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         /// Remove a model part from the ModelNode
         /// </summary>
         /// <param name="cpiModelPart"></param>
-        public void RemoveModelPart(ICpiModelNode cpiModelPart)
+        public void RemoveModelPart(ICpiModelPart cpiModelPart)
         {
             if (ModelParts == null)
                 return;
-            ModelParts.Remove(cpiModelPart as ICpiModelPart);
+            ModelParts.Remove(cpiModelPart);
             HasModelParts = ModelParts.Count > 0;
         }
 

@@ -49,8 +49,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         public void WriteToFile(string outXMLFilename)
         {
             // A fresh base writer is used so this instance's own state is not touched; only Filter
-            // and DoIDMapping are carried over, and only on the project path.
+            // and DoIDMapping are carried over.
             var tmpCpiWriter = new global::CALBETO.Visual.Components.CPI.Xml.CpiXmlWriter();
+            tmpCpiWriter.Filter = Filter;
+            tmpCpiWriter.DoIDMapping = DoIDMapping;
             // If model has a project, set names !
             if (TheCpiModel.Project != null)
             {
@@ -63,10 +65,6 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
 
                 // Use project writer to support project parameters, e.g. compression
                 tmpCpiWriter.ProgressMonitor = TheCpiModel.Project.ProgressMonitor;
-                // Without a project, Filter and DoIDMapping are not passed on, and the file is
-                // written without them.
-                tmpCpiWriter.Filter = Filter;
-                tmpCpiWriter.DoIDMapping = DoIDMapping;
 
                 ((global::CALBETO.Visual.Components.Model.CPI.Project)TheCpiModel.Project).WriteSingleCpiXml(tmpCpiWriter, TheCpiModel.Objects, outXMLFilename, false);
             }

@@ -246,8 +246,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             }
             else if (section is ICpiVisualisationSection)
             {
-                // Visualisation sections share the "PRF" value with performance factor sections.
-                retVal = "PRF";
+                retVal = "VIS";
             }
             else if (section is ICpiWbsSection)
             {

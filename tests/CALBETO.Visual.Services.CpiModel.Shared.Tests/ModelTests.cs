@@ -143,7 +143,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared.Tests
       ICpiObjects o = new CpiObjects();
       var sections = new ICpiSection[] { o.ObjectSection, o.LoggingSection, o.ClashSection, o.FitSection, o.BsSection, o.CurrencySection,
         o.Sim4DSection, o.TopologySection, o.UnitSection, o.PerformanceFactorSection, o.VisualisationSection, o.WbsSection, o.ActivitySection, o.WorkingSpaceSection };
-      Assert.Equal(new[] { "OBJ", "LOG", "CSH", "FIT", "BSS", "CNY", "SIM", "TPP", "UNT", "PRF", "PRF", "WBS", "ACT", "n/a" },
+      Assert.Equal(new[] { "OBJ", "LOG", "CSH", "FIT", "BSS", "CNY", "SIM", "TPP", "UNT", "PRF", "VIS", "WBS", "ACT", "n/a" },
         sections.Select(ModelFactory.SectionDescriminatorValue));
     }
 
@@ -212,6 +212,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared.Tests
       part.ClearPropertyListProperties();
       part.EvaluateObjectCount();
       Assert.Equal(0, part.PropertyCount);
+
+      root.RemoveModelPart(part);
+      Assert.Empty(root.ModelParts);
+      Assert.False(root.HasModelParts);
     }
 
     [Fact]

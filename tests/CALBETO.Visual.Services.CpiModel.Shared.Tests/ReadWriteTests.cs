@@ -287,6 +287,20 @@ namespace CALBETO.Visual.Services.CpiModel.Shared.Tests
       Assert.Empty(Assert.Single(o.RootContainers[1].Containers).Objects3D);
       Assert.Equal(new[] { "O1", "O1" }, o.PropertySection.Properties.Select(p => p.ObjID));
       Assert.Equal(4, Points(o, "Slab").Length);
+
+      // a model built by hand has no Project: the writer's Filter and DoIDMapping still apply
+      var model = new CpiModel();
+      var root = model.CreateObject<IRootContainer>("H0", "Site");
+      var container = model.CreateObject<IContainer>("HC", "Level");
+      root.AddContainer(container);
+      container.AddObject3D(model.CreateObject<IObject3D>("H1", "Kept", "m"));
+      container.AddObject3D(model.CreateObject<IObject3D>("H2", "Filtered", "m"));
+      model.Objects.ObjectSection.RootContainers.Add(root);
+      file = WriteModel(model, true, "H2");
+      text = File.ReadAllText(file);
+      Assert.DoesNotContain("Filtered", text);
+      Assert.DoesNotContain("\"H1\"", text);
+      Assert.Equal("Kept", Assert.Single(Assert.Single(Assert.Single(Read(file).ObjectSection.RootContainers).Containers).Objects3D).Name);
     }
 
     [Fact]
