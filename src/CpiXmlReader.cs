@@ -36,6 +36,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         private Stack<IBsItem> _bsItemStack = new Stack<IBsItem>();
         private Stack<IBsType> _bsTypeStack = new Stack<IBsType>();
         private List<List<ManualResetEvent>> _syncEvents = new List<List<ManualResetEvent>>();
+        private Exception _buildGeometryError;
 
         public CpiXmlReader()
             : base(new CALBETO.Visual.Components.Model.CPI.CpiModelFactory())
@@ -239,8 +240,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                 activity.VisType = (EVisualisationType)Enum.Parse(typeof(EVisualisationType), visType);
             }
 
-            while (reader.Read())
+            bool nextNodeRead = false;
+            while (nextNodeRead || reader.Read())
             {
+                nextNodeRead = false;
                 if (reader.IsStartElement())
                 {
                     if (reader.Name == "start")
@@ -272,6 +275,8 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                     else if (reader.Name == "activity")
                     {
                         string subXmlDoc = reader.ReadOuterXml();
+                        // ReadOuterXml has already moved to the next node.
+                        nextNodeRead = true;
                         IActivity subActivity = this.ReadScheduleActivity(subXmlDoc);
                         if (subActivity != null) activity.AddSubActivity(subActivity);
                     }
@@ -416,7 +421,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             {
                 if (valueString.Trim().Length > 0)
                 {
-                    string[] valueStrings = valueString.Split(new char[] { ' ' });
+                    string[] valueStrings = valueString.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     vertex.X = (double)CpiXmlConvert.ToDouble(valueStrings[0]);
                     vertex.Y = (double)CpiXmlConvert.ToDouble(valueStrings[1]);
                     vertex.Z = (double)CpiXmlConvert.ToDouble(valueStrings[2]);
@@ -552,7 +557,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         {
             IColor color = this.ModelFactory.CreateColorInstance();
             if (color == null) return null;
-            string[] arguments = colorString.Split(_separator, 4);
+            string[] arguments = colorString.Split(_separator, 4, StringSplitOptions.RemoveEmptyEntries);
             color.R = CpiXmlConvert.ToByte(arguments[0]).Value;
             color.G = CpiXmlConvert.ToByte(arguments[1]).Value;
             color.B = CpiXmlConvert.ToByte(arguments[2]).Value;
@@ -850,8 +855,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             {
                 if (File.Exists(_filePath))
                 {
-                    StreamReader streamReader = new StreamReader(_filePath);
-                    outstring = streamReader.ReadToEnd();
+                    using (StreamReader streamReader = new StreamReader(_filePath))
+                    {
+                        outstring = streamReader.ReadToEnd();
+                    }
                 }
                 else
                 {
@@ -921,8 +928,9 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         }
         /// <summary>
         /// Queues BuildGeometry on the thread pool and registers a reset event first, so
-        /// FinishBuildingGeometry can wait for it. An exception inside the build is swallowed, but
-        /// the event is still set in finally, so the final wait cannot hang.
+        /// FinishBuildingGeometry can wait for it. The first exception inside a build is kept for
+        /// FinishBuildingGeometry to throw, and the event is still set in finally, so the final
+        /// wait cannot hang.
         /// </summary>
         private void StartBuildingGeometry(IObject3D object3D, GeometryProperties prop, string currUnit, AMatrix rotationMatrix, Point translationVector)
         {
@@ -933,8 +941,9 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                 {
                     BuildGeometry(object3D, prop, currUnit, rotationMatrix, translationVector);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Interlocked.CompareExchange(ref _buildGeometryError, ex, null);
                 }
                 finally
                 {
@@ -947,7 +956,8 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         /// <summary>
         /// Blocks until every queued background geometry build has signalled. OnEndDocument calls
         /// this, so the model is complete only when reading returns. The lists are copied under the
-        /// lock so the waits happen outside it.
+        /// lock so the waits happen outside it; the events are then disposed, and the first build
+        /// error, if any, is thrown as the synchronous build would throw it.
         /// </summary>
         private void FinishBuildingGeometry()
         {
@@ -958,11 +968,17 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                 {
                     syncsPackages.Add(syncEvents.ToArray());
                 }
+                _syncEvents.Clear();
+                _currentSyncEvents = null;
             }
             foreach (ManualResetEvent[] array in syncsPackages)
             {
                 WaitHandle.WaitAll(array);
+                foreach (ManualResetEvent doneEvent in array) doneEvent.Dispose();
             }
+            Exception buildGeometryError = Interlocked.Exchange(ref _buildGeometryError, null);
+            if (buildGeometryError != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(buildGeometryError).Throw();
 
         }
 
@@ -1675,8 +1691,8 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
 
             // The value holds up to nine space-separated numbers in a fixed order: right, left,
             // back, front, top, bottom, then rotations about X, Y and Z. Extra numbers are
-            // ignored. Split on a single space yields empty strings where spaces are doubled.
-            string[] vals = prop.Value.Trim().Split(' ');
+            // ignored. Empty strings between doubled spaces are dropped.
+            string[] vals = prop.Value.Trim().Split(_separator, StringSplitOptions.RemoveEmptyEntries);
             int i = 0;
             foreach (string strVal in vals)
             {
@@ -1733,8 +1749,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
 
             ILight light = null;
             System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new StringReader(prop.ViewData));
-            while (reader.Read())
+            bool nextNodeRead = false;
+            while (nextNodeRead || reader.Read())
             {
+                nextNodeRead = false;
                 if (reader.IsStartElement())
                 {
                     switch (reader.Name)
@@ -1759,6 +1777,8 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                             break;
                         case "thumbnail":
                             view.Thumbnail = reader.ReadInnerXml();
+                            // ReadInnerXml has already moved to the next node.
+                            nextNodeRead = true;
                             break;
                         case "positional":
                             light.Pos = ReadPositional(reader);
@@ -1933,8 +1953,10 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             XmlReader reader = XmlReader.Create(new StringReader(prop.Data));
             if (reader != null)
             {
-                while (reader.Read())
+                bool nextNodeRead = false;
+                while (nextNodeRead || reader.Read())
                 {
+                    nextNodeRead = false;
                     if (reader.IsStartElement())
                     {
                         if (reader.Name == "desc")
@@ -1971,6 +1993,8 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                         else if (reader.Name == "activity")
                         {
                             string subXmlDoc = reader.ReadOuterXml();
+                            // ReadOuterXml has already moved to the next node.
+                            nextNodeRead = true;
                             CALBETO.Visual.Components.CPI.IActivity activity = this.ReadScheduleActivity(subXmlDoc);
                             if (activity != null) schedule.AddActivity(activity);
                         }

@@ -50,6 +50,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         {
             DoIDMapping = true;
             _filter.Clear();
+            _deleteObjects.Clear();
             CpiXmlFileName = string.Empty;
             // Replaces the model object, unlike Reset, which clears the existing one and needs
             // CpiModel to be non-null.
@@ -64,6 +65,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             DoIDMapping = true;
             this.CpiModel.Clear();
             _filter.Clear();
+            _deleteObjects.Clear();
             CpiXmlFileName = string.Empty;
         }
 

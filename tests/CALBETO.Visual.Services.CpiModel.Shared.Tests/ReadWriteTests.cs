@@ -160,6 +160,19 @@ namespace CALBETO.Visual.Services.CpiModel.Shared.Tests
       var objects = ReadModel(Sample).Objects;
       AssertSample(objects);
       Assert.Equal(Counts(objects), Counts(new CpiXmlReader(new CpiModel()).ReadFromFile(Sample)));
+
+      // numbers apart by two spaces; elements read whole with no whitespace before their next sibling
+      var o = Read(Temp("<cpixml><objectSection><material ID='M' name='M' diffuse='7  8 9'/></objectSection><visualisationSection><viewContainer ID='VC' name='C'>"
+        + "<view ID='V' name='V'><thumbnail>v.png</thumbnail><camera viewAngle='45' nearPlane='1' eye='1  2 3'/><bgColor r='9' g='0' b='0'/></view></viewContainer></visualisationSection>"
+        + "<workingSpaceSection><workingSpace refID='O3' type='Crane' value='1  2 3'/></workingSpaceSection><activitySection><schedule ID='S' name='S'>"
+        + "<activity ID='A1' name='A1'><activity ID='A11' name='A11'/><activity ID='A12' name='A12'/></activity><activity ID='A2' name='A2'/></schedule></activitySection></cpixml>"));
+      var ws = Assert.Single(o.WorkingSpaceSection.WorkingSpaces);
+      Assert.Equal(new[] { 1d, 2, 3 }, new[] { ws.Right, ws.Left, ws.Back });
+      var activities = Assert.Single(o.ActivitySection.Timeschedules).Activities;
+      Assert.Equal(new[] { "A1", "A11", "A12", "A2" }, activities.SelectMany(a => new[] { a }.Concat(a.SubActivities)).Select(a => a.Name));
+      var view = Assert.Single(Assert.Single(o.VisualisationSection.ViewContainers).Views);
+      Assert.Equal(("v.png", "1 2 3", (byte)9), (view.Thumbnail, XYZ(view.Camera.Eye), view.BgColor.R));
+      Assert.Equal((byte)9, Assert.Single(o.ObjectSection.MaterialSection.MaterialSet).Value.Diffuse.B);
     }
 
     [Fact]
