@@ -21,7 +21,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
   public class CpiModel : ICpiModel
   {
     #region members
-    private IUnityContainer _unitcontainer;
+    private IUnityContainer _unityContainer;
     private IDictionary<Type, IInitializer> _mappedInterfaces;
     /// <summary>
     /// Initial capacity for the default mapping dictionary. It only sizes the dictionary and does
@@ -147,12 +147,12 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
     {
       get
       {
-        if (_unitcontainer == null)
+        if (_unityContainer == null)
         {
-          _unitcontainer = new UnityContainer();
+          _unityContainer = new UnityContainer();
         }
 
-        return _unitcontainer;
+        return _unityContainer;
       }
     }
 
@@ -178,18 +178,18 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         {
           MapItemClass mic = item as MapItemClass;
           InjectionConstructor ic = new InjectionConstructor();
-          object[] attris = mic.InterfaceClazz.GetCustomAttributes(false);
+          object[] attributes = mic.InterfaceClazz.GetCustomAttributes(false);
           // The interface's ModelInterfaces attributes decide which extra interfaces (persistence,
           // persistence data, post-init) are checked on the implementation. The results of these
           // checks are not used here.
-          IEnumerable<ModelInterfacesAttribute> test = attris.OfType<ModelInterfacesAttribute>();
-          foreach (ModelInterfacesAttribute i in test)
+          IEnumerable<ModelInterfacesAttribute> modelInterfaces = attributes.OfType<ModelInterfacesAttribute>();
+          foreach (ModelInterfacesAttribute modelInterface in modelInterfaces)
           {
-            if (i.Persistence == true)
+            if (modelInterface.Persistence == true)
               ExtentionClass.getInterfaceMaporNull(mic.ImplementationClazz, typeof(ICpiPersistence));
-            if (i.PersistenceData == true)
+            if (modelInterface.PersistenceData == true)
               ExtentionClass.getInterfaceMaporNull(mic.ImplementationClazz, typeof(ICpiPersistenceData));
-            if (i.PostInit == true)
+            if (modelInterface.PostInit == true)
               ExtentionClass.getInterfaceMaporNull(mic.ImplementationClazz, typeof(ICpiPostInit));
 
           }

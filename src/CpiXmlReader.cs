@@ -421,7 +421,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             {
                 if (valueString.Trim().Length > 0)
                 {
-                    string[] valueStrings = valueString.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] valueStrings = valueString.Split(_separator, StringSplitOptions.RemoveEmptyEntries);
                     vertex.X = (double)CpiXmlConvert.ToDouble(valueStrings[0]);
                     vertex.Y = (double)CpiXmlConvert.ToDouble(valueStrings[1]);
                     vertex.Z = (double)CpiXmlConvert.ToDouble(valueStrings[2]);
@@ -603,7 +603,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                 {
                     if (item.IsComposite)
                     {
-                        ((geoObject as Object3D)).BelongsToCompositeContainer = item.IsComposite;
+                        (geoObject as Object3D).BelongsToCompositeContainer = item.IsComposite;
                         break;
                     }
                 }
@@ -848,26 +848,26 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                 ownerReport.AddClashGroup(ParseGroup(groupNodes.Current));
             }
         }
-        public string ReadXMLFileStream(string _filePath, bool isCompressed)
+        public string ReadXMLFileStream(string filePath, bool isCompressed)
         {
             string outstring = string.Empty;
             try
             {
-                if (File.Exists(_filePath))
+                if (File.Exists(filePath))
                 {
-                    using (StreamReader streamReader = new StreamReader(_filePath))
+                    using (StreamReader streamReader = new StreamReader(filePath))
                     {
                         outstring = streamReader.ReadToEnd();
                     }
                 }
                 else
                 {
-                    throw new Exception(String.Format(fileNotFoundInfo, _filePath));
+                    throw new Exception(String.Format(fileNotFoundInfo, filePath));
                 }
             }
             catch (Exception ex)
             {
-                throw new Exception(String.Format(parseFileFailed, _filePath, ex.Message));
+                throw new Exception(String.Format(parseFileFailed, filePath, ex.Message));
             }
            return outstring;
         }
@@ -1019,15 +1019,15 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             EUnit unitObj = Unit.ToUnit(unit);
             Object3D impl = object3D as Object3D;
             if (impl == null) return;
-            bool rootTranformationDefault = (rotationMatrix != null && translationVector != null);
+            bool hasRootTransformation = (rotationMatrix != null && translationVector != null);
             impl.InitGeometry(Components.Model.CPI.Core.BaseUnit);
             // In on-demand mode the vertices are parsed only when a unit conversion or
             // transformation is needed. Otherwise the raw XML is stored unchanged. As grouped, the
-            // || binds looser than &&, so rootTranformationDefault triggers parsing in any mode.
+            // || binds looser than &&, so hasRootTransformation triggers parsing in any mode.
             if (GeometryOption == EGeometryOption.DefaultVertexStructure ||
                 GeometryOption == EGeometryOption.ACapMinVertexStructure ||
                 GeometryOption == EGeometryOption.AllInOneVertexStructure ||
-                (GeometryOption == EGeometryOption.OnDemandVertexStructure && unitObj != Components.Model.CPI.Core.BaseUnit || rootTranformationDefault))
+                (GeometryOption == EGeometryOption.OnDemandVertexStructure && unitObj != Components.Model.CPI.Core.BaseUnit || hasRootTransformation))
             {
                 XmlHelper helper = new XmlHelper();
                 helper.AnalyseGeometryData(object3D, prop.GeometryXMLData, unitObj, rotationMatrix, translationVector, base.ModelFactory);
@@ -1050,7 +1050,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
                     // The XML is rewritten from the converted vertices, so the stored data is
                     // already in the base unit and transformed. Reading it again later must not
                     // convert it a second time.
-                    if (unitObj != Components.Model.CPI.Core.BaseUnit || rootTranformationDefault)
+                    if (unitObj != Components.Model.CPI.Core.BaseUnit || hasRootTransformation)
                     {
                         prop.GeometryXMLData = CpiXmlStreamGenerator.WriteToString(object3D, CpiXmlStreamGenerator.WriteObject3DData);
                     }
@@ -1552,9 +1552,9 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             //add unused groups id
             List<string> unusedIds = prop.UnusedIds;
             // Unused IDs go into the same element list as the used ones.
-            foreach (string unsedId in unusedIds)
+            foreach (string unusedId in unusedIds)
             {
-                objectSet.AddElementID(unsedId);
+                objectSet.AddElementID(unusedId);
             }
 
             return true;

@@ -110,9 +110,9 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         }
 
 
-        ///<sumallry>
+        /// <summary>
         /// Cpi Xml File name to write
-        ///</sumallry>
+        /// </summary>
 
         public string CpiXmlFileName
         {
