@@ -131,8 +131,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             var cpiObject = cpiObject3D as IObject3D;
             if (cpiObject != null)
             {
-                // The unit comes from the same object, which the cast above has already checked.
-                _cpiXmlWriter.WriteObject3DData(cpiObject, myXmlWriter, (cpiObject3D as IObject3D).Unit);
+                _cpiXmlWriter.WriteObject3DData(cpiObject, myXmlWriter, cpiObject.Unit);
             }
         }
 

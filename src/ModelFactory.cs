@@ -122,11 +122,9 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
 
             if (type != null)
             {
-                T retval = default(T);
                 // The type needs a public parameterless constructor, and the cast throws if it
                 // does not implement T.
-                retval = (T)Activator.CreateInstance(type);
-                return retval;
+                return (T)Activator.CreateInstance(type);
             }
             else
             {
@@ -316,7 +314,7 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             {
                 for (int col = rootContainer.MatrixRotation.GetLowerBound(1); col <= colCount; col++)
                 {
-                    var value = (double)rootContainer.MatrixRotation[row, col];
+                    var value = rootContainer.MatrixRotation[row, col];
                     items.Add(new XElement("val",
                         value.ToString(CultureInfo.InvariantCulture.NumberFormat)));
                 }

@@ -71,21 +71,18 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         /// <returns>desired mapping or exception if mapping is not found</returns>
         public static InterfaceMapping getInterfaceMaporNull(this Type theType, Type interfaceType)
         {
-            InterfaceMapping mp;
             try
             {
                 // GetInterfaceMap throws when interfaceType is not an interface or is not
                 // implemented by theType; despite the name, this method never returns null.
-                mp = theType.GetInterfaceMap(interfaceType);
-                return mp;
+                return theType.GetInterfaceMap(interfaceType);
             }
             catch (Exception ex)
             {
                 // The original exception is kept as inner exception so its cause stays visible;
                 // the message names both types.
-                var ex2 = new NotImplementedException(String.Format("Implementation class {0} not implemented the following interface\n{1}",
+                throw new NotImplementedException(String.Format("Implementation class {0} not implemented the following interface\n{1}",
                     theType.ToString(), interfaceType.ToString()), ex);
-                throw ex2;
             }
         }
     }

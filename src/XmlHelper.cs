@@ -19,8 +19,6 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
         {
             var nodes = navigator.Select("p");
             IDictionary<int, IVertex> vertices = new Dictionary<int, IVertex>(nodes.Count);
-            // verticesByPoint is only allocated here; nothing in this method writes to it.
-            IDictionary<Point, IVertex> verticesByPoint = new Dictionary<Point, IVertex>(nodes.Count);
 
             while (nodes.MoveNext())
             {
@@ -294,7 +292,6 @@ namespace CALBETO.Visual.Services.CpiModel.Shared
             // Moves from the document root onto the root element, so that the child selections
             // below run relative to it.
             nav.MoveToFirstChild();
-            var name = nav.Name;
             // A transform is applied only when both the matrix and the vector are given; one of
             // them alone is ignored.
             bool hasTransform = (rotationMatrix != null && translationVector != null);
